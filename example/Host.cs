@@ -86,6 +86,8 @@ public sealed class Host
         var visible = new HashSet<TMP_Text>();
         foreach (TMP_Text text in UnityEngine.Object.FindObjectsOfType<TMP_Text>())
         {
+            // A fully transparent text, such as credits before their fade-in, is not seen yet.
+            if (text.color.a <= 0f) continue;
             visible.Add(text);
             _texts.TryGetValue(text, out var seen);
             if (text.text != seen.seen)
