@@ -464,7 +464,7 @@ public class HanoiGameManager : MonoBehaviour
 
         // A win is checked only after the last disk lands; if the timer ran out during the
         // animation the loss has already been handled.
-        CheckWinCondition();
+        if (_isPlaying) CheckWinCondition();
     }
 
     private IEnumerator LerpVisualPosition(HanoiDisk disk, Vector3 from, Vector3 to, float duration)

@@ -205,6 +205,7 @@ namespace UnityEngine
             Time.s_time = 0;
             Time.s_frame = 0;
             Time.deltaTime = 0f;
+            Cursor.lockState = CursorLockMode.Locked;
             Mouse.current.SetFrame(Vector2.zero, false);
             Cursor.lockState = CursorLockMode.None;
             RenderSettings.Reset();
