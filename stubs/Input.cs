@@ -9,7 +9,7 @@ namespace UnityEngine.InputSystem
         public static Mouse current { get; } = new Mouse();
 
         public Vector2Control position { get; } = new Vector2Control { value = new Vector2(Camera.ScreenWidth / 2f, Camera.ScreenHeight / 2f) };
-        public Vector2Control delta { get; } = new Vector2Control();
+        internal Vector2Control delta { get; } = new Vector2Control();
         public ButtonControl leftButton { get; } = new ButtonControl();
 
         /// <summary>
@@ -36,16 +36,16 @@ namespace UnityEngine.InputSystem
             _binding = binding;
         }
 
-        public bool enabled { get; private set; }
+        private bool _enabled;
 
-        public void Enable() => enabled = true;
+        public void Enable() => _enabled = true;
 
-        public void Disable() => enabled = false;
+        public void Disable() => _enabled = false;
 
         /// <summary>The bound mouse control's value this frame; default while disabled.</summary>
         public TValue ReadValue<TValue>() where TValue : struct
         {
-            if (!enabled) return default;
+            if (!_enabled) return default;
             Vector2Control control = _binding == "<Mouse>/position" ? Mouse.current.position
                 : _binding == "<Mouse>/delta" ? Mouse.current.delta : null;
             return control == null ? default : (TValue)(object)control.ReadValue();

@@ -31,7 +31,7 @@ namespace UnityEngine
             name = shader?.name;
         }
 
-        public Material(Material source)
+        internal Material(Material source)
         {
             name = source.name;
             _colors = new Dictionary<int, Color>(source._colors);
@@ -110,7 +110,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public float distance { get; internal set; }
     }
 
     public static class Physics
@@ -127,7 +126,7 @@ namespace UnityEngine
                 if (HitDistance(ray, b, out float d) && d < best)
                 {
                     best = d;
-                    hitInfo = new RaycastHit { collider = c, distance = d };
+                    hitInfo = new RaycastHit { collider = c };
                 }
             }
             return hitInfo.collider != null;
@@ -164,7 +163,8 @@ namespace UnityEngine
         internal const float ScreenWidth = 1920f;
         internal const float ScreenHeight = 1080f;
 
-        public float fieldOfView { get; set; } = 60f;
+        // The engine's default vertical field of view, in degrees.
+        internal const float FieldOfView = 60f;
 
         /// <summary>The first enabled camera tagged MainCamera on an active object.</summary>
         public static Camera main =>
@@ -173,7 +173,7 @@ namespace UnityEngine
         /// <summary>Ray from the camera through a pixel, from the vertical field of view and the screen's aspect.</summary>
         public Ray ScreenPointToRay(Vector3 pos)
         {
-            float tan = (float)Math.Tan(fieldOfView * Math.PI / 360.0);
+            float tan = (float)Math.Tan(FieldOfView * Math.PI / 360.0);
             var local = new Vector3((pos.x / ScreenWidth * 2f - 1f) * tan * ScreenWidth / ScreenHeight,
                 (pos.y / ScreenHeight * 2f - 1f) * tan, 1f);
             return new Ray(transform.position, transform.rotation * local);
@@ -182,9 +182,7 @@ namespace UnityEngine
 
     public enum LightType
     {
-        Spot,
-        Directional,
-        Point,
+        Point = 2,
     }
 
     public class Light : Behaviour
@@ -198,7 +196,6 @@ namespace UnityEngine
     public enum FogMode
     {
         Linear = 1,
-        Exponential = 2,
         ExponentialSquared = 3,
     }
 
@@ -233,7 +230,6 @@ namespace UnityEngine
     {
         None,
         Locked,
-        Confined,
     }
 
     public static class Cursor
@@ -244,11 +240,8 @@ namespace UnityEngine
 
     public enum LogType
     {
-        Error,
-        Assert,
-        Warning,
-        Log,
-        Exception,
+        Warning = 2,
+        Log = 3,
     }
 
     public static class Application
@@ -282,8 +275,6 @@ namespace UnityEngine.Rendering
     public enum AmbientMode
     {
         Skybox = 0,
-        Trilight = 1,
         Flat = 3,
-        Custom = 4,
     }
 }

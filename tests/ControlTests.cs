@@ -35,12 +35,12 @@ public class ControlTests : EngineTest
         Assert.Equal(Quaternion.identity, body.transform.rotation);
         Look(500f, 500f, 60);
         Vector3 bodyForward = body.transform.forward;
-        Vector3 headForward = head.transform.localRotation * Vector3.forward;
+        Vector3 headForward = head.transform.localRotation * new Vector3(0f, 0f, 1f);
         Assert.Equal(30f, Degrees(bodyForward.x, bodyForward.z), 1);
         Assert.Equal(20f, Degrees(headForward.y, headForward.z), 1);
         Look(-500f, -500f, 60);
         bodyForward = body.transform.forward;
-        headForward = head.transform.localRotation * Vector3.forward;
+        headForward = head.transform.localRotation * new Vector3(0f, 0f, 1f);
         Assert.Equal(-60f, Degrees(bodyForward.x, bodyForward.z), 1);
         Assert.Equal(-20f, Degrees(headForward.y, headForward.z), 1);
     }
