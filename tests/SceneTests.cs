@@ -94,7 +94,7 @@ public class SceneTests : EngineTest
         _host.Execute("wait 0.5");
     }
 
-    private void Click()
+    private void ClickAndWait()
     {
         _host.Execute("click");
         _host.Execute("wait 0.1");
@@ -133,7 +133,7 @@ public class SceneTests : EngineTest
             foreach (int cell in lit)
             {
                 Aim(CellAim[cell, 0], CellAim[cell, 1]);
-                Click();
+                ClickAndWait();
             }
             WaitFor(": emission RGBA(0.000, 2.500, 0.000");
         }
@@ -154,9 +154,9 @@ public class SceneTests : EngineTest
         if (disks == 0) return;
         Move(disks - 1, from, to, via);
         Aim(PegX[from], 0);
-        Click();
+        ClickAndWait();
         Aim(PegX[to], 0);
-        Click();
+        ClickAndWait();
         _host.Execute("wait 0.7");
         Move(disks - 1, via, from, to);
     }
