@@ -48,7 +48,8 @@ public class SceneTests : EngineTest
         Answer("Зачем ты существуешь", 3);
         WaitFor("Scientist: — Ты можешь быть дефектным");
         Answer("Что ты выберешь", 0);
-        WaitFor("CreditsText: WHO AM I?");
+        WaitFor("CreditsText: ");
+        WaitFor("КОНЕЦ");
     }
 
     [Fact]
