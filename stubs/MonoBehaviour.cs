@@ -205,9 +205,9 @@ namespace UnityEngine
             Time.s_time = 0;
             Time.s_frame = 0;
             Time.deltaTime = 0f;
-            Cursor.lockState = CursorLockMode.Locked;
-            Mouse.current.SetFrame(Vector2.zero, false);
             Cursor.lockState = CursorLockMode.None;
+            Mouse.current.position.value = new Vector2(Camera.ScreenWidth / 2f, Camera.ScreenHeight / 2f);
+            Mouse.current.SetFrame(Vector2.zero, false);
             RenderSettings.Reset();
             Application.Reset();
         }

@@ -14,7 +14,7 @@ namespace UnityEngine.UI
 {
     public class Graphic : Behaviour
     {
-        public virtual Color color { get; set; } = Color.white;
+        public Color color { get; set; } = Color.white;
     }
 
     public class Image : Graphic

@@ -24,7 +24,6 @@ namespace UnityEngine
     public class Material : Object
     {
         private readonly Dictionary<int, Color> _colors = new Dictionary<int, Color>();
-        private readonly HashSet<string> _keywords = new HashSet<string>();
 
         public Material(Shader shader)
         {
@@ -35,7 +34,6 @@ namespace UnityEngine
         {
             name = source.name;
             _colors = new Dictionary<int, Color>(source._colors);
-            _keywords = new HashSet<string>(source._keywords);
         }
 
         /// <summary>The main colour, which the URP Lit shader keeps in _BaseColor.</summary>
@@ -48,7 +46,10 @@ namespace UnityEngine
         public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
         public void SetColor(int nameID, Color value) => _colors[nameID] = value;
         public Color GetColor(string name) => _colors.TryGetValue(Shader.PropertyToID(name), out Color c) ? c : Color.black;
-        public void EnableKeyword(string keyword) => _keywords.Add(keyword);
+        /// <summary>Keywords only pick shader variants, and nothing is drawn here.</summary>
+        public void EnableKeyword(string keyword)
+        {
+        }
     }
 
     public class Renderer : Component
