@@ -26,13 +26,16 @@ public class SceneTests : EngineTest
         Scenes.BuildStory();
         _host = new Host(_output);
 
-        // A wrong first answer kills; the next clone starts over with the new-clone line.
+        // A wrong first answer kills; the next clone starts over with the new-clone line. The
+        // hands' foley stays muted while the gunshot sounds.
         Answer("2 + 2", 0);
         WaitFor("ScientistLine: — Так не пойдёт.");
         WaitFor("sound Gunshot starts");
+        Assert.DoesNotContain("sound HandsFoley starts", WaitFor("sound Gunshot stops"));
         WaitFor("Scientist: — Следующий экземпляр.");
         WaitFor("Scientist: — Сразу к делу.");
         AnswerMath();
+        WaitFor("sound HandsFoley starts");
         // The first story question kills whatever the answer, once per story.
         Answer("Оглянись", 1);
         WaitFor("ScientistLine: — Первый экземпляр всегда бракованный.");
