@@ -21,9 +21,9 @@ public class CameraLookController : MonoBehaviour
     [SerializeField] private float mouseSensitivity = 0.12f;
 
     [Header("Clamp Limits (degrees from initial facing)")]
-    [Tooltip("Maximum pitch angle looking up (positive).")]
+    [Tooltip("Maximum pitch angle looking up (positive value, inverted internally).")]
     [SerializeField] private float maxPitchUp = 80f;
-    [Tooltip("Maximum pitch angle looking down (positive value, inverted internally).")]
+    [Tooltip("Maximum pitch angle looking down (positive).")]
     [SerializeField] private float maxPitchDown = 80f;
     [Tooltip("Maximum yaw angle turning right (positive).")]
     [SerializeField] private float maxYawRight = 90f;
@@ -68,6 +68,7 @@ public class CameraLookController : MonoBehaviour
 
     private void OnEnable()
     {
+        _warmupFrames = WarmupFrameCount;
         if (lookAction != null)
             lookAction.action.Enable();
     }
@@ -128,7 +129,7 @@ public class CameraLookController : MonoBehaviour
         _targetYaw   = Mathf.Clamp(_targetYaw,   -maxYawLeft,  maxYawRight);
         // Only the targets are clamped; SmoothDamp approaches them from inside, so the applied
         // angles stay within range.
-        _targetPitch = Mathf.Clamp(_targetPitch, -maxPitchDown, maxPitchUp);
+        _targetPitch = Mathf.Clamp(_targetPitch, -maxPitchUp, maxPitchDown);
     }
 
     // ── Step 2: smoothly chase the target angles ───────────────────────────

@@ -41,6 +41,8 @@ public class HandsAnimationController : MonoBehaviour
         // Only death sets suppression and only Idle clears it, so animation-event sounds stay
         // muted between them.
         _suppressAnimationSounds = false;
+        // Cancels a pending exit wait or wind start, which would undo the audio restored below.
+        StopAllCoroutines();
         // Clears triggers left unconsumed by earlier cues so they cannot fire after this one.
         ResetAllTriggers();
         _animator.SetTrigger(TriggerPlayIdle);
@@ -196,7 +198,7 @@ public class HandsAnimationController : MonoBehaviour
             var state = _animator.GetCurrentAnimatorStateInfo(0);
             // Layer 0 only; normalizedTime reaches 1 when Exiting has played once through. If
             // another cue moves the Animator elsewhere first, this keeps polling until
-            // StopAllCoroutines runs in HandleExiting, HandleDeath or HandleStop.
+            // StopAllCoroutines runs in HandleExiting, HandleIdle, HandleDeath or HandleStop.
             if (state.IsName(ExitingStateName) && state.normalizedTime >= 1f)
                 break;
             yield return null;

@@ -40,7 +40,10 @@ public class HanoiPeg : MonoBehaviour
             ? _meshRenderer.bounds.center - transform.position
             : Vector3.zero;
 
-        ApplyBaseMaterial();
+        if (_meshRenderer != null)
+        {
+            ApplyBaseMaterial();
+        }
     }
 
     public void Initialize(int index)

@@ -689,12 +689,14 @@ public class StoryManager : MonoBehaviour
         else
         {
             handsAnimationController.HandleStop();
+            // The breath goes on under the ending text and stops when it finishes.
+            yield return WaitForMonologue(EndingCircleLines);
             if (breathAudio != null)
             {
                 breathAudio.Stop();
             }
             handsAnimationController.PlayGunshot();
-            creditsManager.ShowCredits(CreditsManager.EndingType.DeathOfClone);
+            creditsManager.ShowCredits(CreditsManager.EndingType.CircleComplete);
         }
     }
 }

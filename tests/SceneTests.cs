@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -20,8 +22,10 @@ public class SceneTests : EngineTest
     private int _aimX;
     private int _aimY;
 
-    [Fact]
-    public void StoryPlaysFromFirstMonologueToCredits()
+    [Theory]
+    [InlineData(0)]
+    [InlineData(1)]
+    public void StoryPlaysFromFirstMonologueToCredits(int ending)
     {
         Scenes.BuildStory();
         _host = new Host(_output);
@@ -50,9 +54,18 @@ public class SceneTests : EngineTest
         Answer("Ты снова ошибёшься", 0);
         Answer("Зачем ты существуешь", 3);
         WaitFor("Scientist: — Ты можешь быть дефектным");
-        Answer("Что ты выберешь", 0);
+        Answer("Что ты выберешь", ending);
+        if (ending == 1)
+        {
+            // Resisting, the clone walks out under the ending text, breathing until it ends.
+            WaitFor("sound Breath starts");
+            Assert.DoesNotContain("sound Breath stops", WaitFor("И там он видит нового клона"));
+            WaitFor("sound Breath stops");
+        }
         WaitFor("CreditsText: ");
         WaitFor("КОНЕЦ");
+        Image background = Array.Find(UnityEngine.Object.FindObjectsOfType<Image>(), i => i.gameObject.name == "CreditsBackground");
+        Assert.Equal(ending == 0 ? Color.black : Color.white, background.color);
     }
 
     [Fact]
