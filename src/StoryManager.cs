@@ -1,5 +1,4 @@
 using System.Collections;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -323,7 +322,7 @@ public class StoryManager : MonoBehaviour
         _monologueDone = false;
         // It is declared as null first so the lambda can refer to itself and unsubscribe after it
         // fires.
-        UnityEngine.Events.UnityAction<int> onLine = null;
+        UnityAction<int> onLine = null;
         onLine = (int idx) =>
         {
             if (idx == riseAtLine && plateAnimator != null)
@@ -384,8 +383,8 @@ public class StoryManager : MonoBehaviour
 
         // Both handlers are declared before either is assigned so each can remove both. Whichever
         // answer comes first detaches them, so later questions never hit stale handlers.
-        UnityEngine.Events.UnityAction onCorrect = null;
-        UnityEngine.Events.UnityAction onWrong = null;
+        UnityAction onCorrect = null;
+        UnityAction onWrong = null;
 
         onCorrect = () =>
         {
