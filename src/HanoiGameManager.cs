@@ -196,7 +196,7 @@ public class HanoiGameManager : MonoBehaviour
         GameObject baseObj = GameObject.CreatePrimitive(PrimitiveType.Cube);
         baseObj.name = "Base";
         baseObj.transform.SetParent(_towerRoot.transform);
-        baseObj.transform.position = new Vector3(spawnOrigin.x, spawnOrigin.y, spawnOrigin.z);
+        baseObj.transform.position = spawnOrigin;
         // Base spans the outer pegs plus a margin: with 3 pegs, 2 * 2.5 + 3.5 = 8.5 units wide.
         float baseWidth = (PegCount - 1) * PegSpacing + 3.5f;
         baseObj.transform.localScale = new Vector3(baseWidth, BaseHalfHeight * 2f, 2.2f);
