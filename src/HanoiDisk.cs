@@ -89,7 +89,7 @@ public class HanoiDisk : MonoBehaviour
         // Size is clamped into the table, so size 0 or below is red and size 5 and above is blue.
         _baseColor = DiskColors[Mathf.Clamp(size - 1, 0, DiskColors.Length - 1)];
 
-        // 3. One material instance per disk (not sharedMaterial)
+        // One material instance per disk (not sharedMaterial)
         _runtimeMaterial = new Material(Shader.Find("Universal Render Pipeline/Lit"));
         _runtimeMaterial.color = _baseColor;
         // The keyword must be on for _EmissionColor to show when SetSelected raises it.
@@ -99,7 +99,7 @@ public class HanoiDisk : MonoBehaviour
         if (_meshRenderer != null)
             _meshRenderer.material = _runtimeMaterial;
 
-        // 4. Point light child — lights the rod and nearby surfaces when selected.
+        // Point light child — lights the rod and nearby surfaces when selected.
         //    Starts disabled; SetSelected toggles it.
         GameObject lightObj = new GameObject("DiskGlowLight");
         lightObj.transform.SetParent(transform, false);
