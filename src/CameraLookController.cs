@@ -120,10 +120,10 @@ public class CameraLookController : MonoBehaviour
             return;
         }
 
-        _targetYaw   += (mouseDelta.x * mouseSensitivity);
+        _targetYaw   += mouseDelta.x * mouseSensitivity;
         // Subtracted so moving the mouse up gives negative pitch, which tilts the camera up around
         // X.
-        _targetPitch -= (mouseDelta.y * mouseSensitivity);
+        _targetPitch -= mouseDelta.y * mouseSensitivity;
 
         // Clamp targets so we never exceed the designated degrees
         _targetYaw   = Mathf.Clamp(_targetYaw,   -maxYawLeft,  maxYawRight);
